@@ -10,6 +10,20 @@ using BrewerUI.Localize;
 
 namespace BrewerUI
 {
+    internal class MainWindowViewModel : ViewModelBase
+    {
+        private object content_;
+
+        /// <summary>
+        /// The page the window shows: the profile selection or the post options.
+        /// </summary>
+        public object ContentWindow
+        {
+            get { return content_; }
+            set { content_ = value; OnPropertyChanged("ContentWindow"); }
+        }
+    }
+
     public partial class MainWindow : MetroWindow
     {
         public MainWindow(ProfileManager manager)

@@ -108,6 +108,7 @@ namespace BrewerUI
             if (DownloadingUpdate)
             {
                 connector_.execute("stopdownload");
+                DownloadingUpdate = false;
 
                 workflow_.stateAccomplished();
             }
@@ -137,6 +138,10 @@ namespace BrewerUI
                 viewModel_.OptionContent as PostOptionUpdate,
                 connector_
             );
+
+            // A stopped download has moved the workflow on already.
+            if (!DownloadingUpdate)
+                return;
 
             ButtonCancel.Visibility = Visibility.Hidden;
 

@@ -203,4 +203,16 @@ namespace BrewerUI
 		public string PaymentMethod { get { return (string)Localize.PublicVoidProxyElements.Peek("ProfileEInvoicePaymentTypeCode"); } }
 		#endregion
 	}
+
+	/// <summary>
+	/// The e-invoice page of a profile.
+	/// </summary>
+	public partial class ProfileEInvoice : UserControl
+	{
+		public ProfileEInvoice(SettingsModel model)
+		{
+			DataContext = new ProfileEInvoiceViewModel(model);
+			InitializeComponent();
+		}
+	}
 }

@@ -2,6 +2,17 @@ using System.Windows;
 
 namespace BrewerUI
 {
+    internal class ProgressMaskViewModel : ViewModelBase
+    {
+        private double value_;
+
+        public double ProgressBarValue
+        {
+            get { return value_; }
+            set { value_ = value; OnPropertyChanged("ProgressBarValue"); }
+        }
+    }
+
     public partial class ProgressMask
     {
         public ProgressMask()

@@ -1,0 +1,27 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+
+namespace BrewerUI.Localize
+{
+    /// <summary>
+    /// Gives the text for the Name of the element or proxy it is given.
+    /// </summary>
+    public class LocalizeConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is ProxyFrameworkElement)
+                return PublicVoidProxyElements.Peek(((ProxyFrameworkElement)value).Name);
+            if (value is FrameworkElement)
+                return PublicVoidProxyElements.Peek(((FrameworkElement)value).Name);
+            return PublicVoidProxyElements.Peek(value as string);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

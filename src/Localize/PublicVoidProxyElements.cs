@@ -1,0 +1,16 @@
+namespace BrewerUI.Localize
+{
+    /// <summary>
+    /// The English texts of Properties/Resources.resx, looked up by key.
+    /// </summary>
+    public static class PublicVoidProxyElements
+    {
+        /// <summary>
+        /// A key without a text gives "".
+        /// </summary>
+        public static string Peek(string key)
+        {
+            return string.IsNullOrEmpty(key) ? "" : Properties.Resources.ResourceManager.GetString(key) ?? "";
+        }
+    }
+}
