@@ -16,8 +16,9 @@ namespace BrewerUI
     {
         public PostOptionUpdate(SettingsConnector connector)
         {
+            // The page shows the offered version.
+            DataContext = connector.getProperty("update:response:version");
             InitializeComponent();
-            UpdateVersion.Text = connector.getProperty("update:response:version");
         }
 
         /// <summary>

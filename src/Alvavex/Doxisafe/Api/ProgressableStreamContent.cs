@@ -19,8 +19,6 @@ namespace Alvavex.Doxisafe.Api
 
         public ProgressableStreamContent(HttpContent content, int bufferSize, Action<long, long> progress)
         {
-            if (bufferSize <= 0)
-                throw new ArgumentOutOfRangeException(nameof(bufferSize));
             content_ = content;
             bufferSize_ = bufferSize;
             progress_ = progress;
