@@ -44,9 +44,7 @@ namespace BrewerUI
 
         public bool getPropertyAsBool(string path)
         {
-            string value = getProperty(path);
-            bool result;
-            return bool.TryParse(value, out result) ? result : value == "1";
+            return new SettingsValue(getProperty(path)).asBool();
         }
 
         public int? getPropertyAsNumber(string section, string key)

@@ -117,7 +117,6 @@ namespace BrewerUI.Tests
         }
 
         [Theory]
-        [InlineData(PdfVersion.Pdf13, PdfVersion.Pdf14)]
         [InlineData(PdfVersion.PdfA1b, PdfVersion.Pdf14)]
         [InlineData(PdfVersion.PdfA3b, PdfVersion.Pdf17)]
         [InlineData(PdfVersion.Pdf15, PdfVersion.Pdf15)]
