@@ -354,71 +354,93 @@ namespace BrewerUI
                 OnPropertyChanged( "SelectedJPEGCompression" );
             }
         }
+        /// <summary>
+        /// The entry shown: the automatic entry 5 while AI compression is on, else the entry for
+        /// the stored profile value. It reads the model directly, so reading it raises nothing.
+        /// </summary>
+        private SliderHelper ShownEntry
+        {
+            get => SliderData[AICompressionChecked ? 5 : 4 - (int)model_.GetProperty("CompressionProfile").asEnum<CompressionProfile>()];
+        }
         public string FileSize
         {
-            // The text and image properties all look up the entry for the current SliderValue, so
-            // each read goes through the stored profile value.
-            get => SliderData[SliderValue].FileSize;
+            // The text and image properties all look up the shown entry, so each read goes
+            // through the stored profile value.
+            get => ShownEntry.FileSize;
         }
         public string CompressionType
         {
             get =>
-                SliderData[SliderValue].CompressionType;
+                ShownEntry.CompressionType;
         }
         public string ImageQuality
         {
             get =>
-                SliderData[SliderValue].ImageQuality;
+                ShownEntry.ImageQuality;
         }
         public string Optimized
         {
             get =>
-                SliderData[SliderValue].Optimized;
+                ShownEntry.Optimized;
         }
         public string ImageSlider
         {
             get =>
-                SliderData[SliderValue].Image;
+                ShownEntry.Image;
         }
         #region Custom Slider dependent items
         /// <summary>
-        /// These detail values are fixed: each getter returns 0 and each setter discards its value.
-        /// They are notified when the slider moves but never change.
+        /// Under fine tune the value stored in the profile, else (and while none is stored) the
+        /// shown entry's preset value.
+        /// </summary>
+        private int FineTunedDPI(string name, int preset)
+        {
+            int stored;
+            return SelectedManualCompression && int.TryParse(model_.GetProperty(name).asString(), out stored) ? stored : preset;
+        }
+        private int FineTunedCompression<T>(string name, T preset) where T : struct
+        {
+            SettingsValue stored = model_.GetProperty(name);
+            return System.Convert.ToInt32(SelectedManualCompression && stored.asString() != "" ? stored.asEnum<T>() : preset);
+        }
+        /// <summary>
+        /// Setting a detail value stores it in the profile (DPIs as numbers, compressions by their
+        /// enum names) and raises its change.
         /// </summary>
         public int ColorDPI
         {
-            get => 0;
-            set { }
+            get => FineTunedDPI("CompressionColorDPI", ShownEntry.Configuration.ColorDPI);
+            set { model_.SetProperty("CompressionColorDPI", value); OnPropertyChanged("ColorDPI"); }
         }
         public int GrayDPI
         {
-            get => 0;
-            set { }
+            get => FineTunedDPI("CompressionGrayDPI", ShownEntry.Configuration.GrayDPI);
+            set { model_.SetProperty("CompressionGrayDPI", value); OnPropertyChanged("GrayDPI"); }
         }
         public int MonochromeDPI
         {
-            get => 0;
-            set { }
+            get => FineTunedDPI("CompressionMonochromeDPI", ShownEntry.Configuration.MonochromeDPI);
+            set { model_.SetProperty("CompressionMonochromeDPI", value); OnPropertyChanged("MonochromeDPI"); }
         }
         public int SelectedColorCompression
         {
-            get => 0;
-            set { }
+            get => FineTunedCompression("CompressionColorImage", ShownEntry.Configuration.ColorCompression);
+            set { model_.SetProperty("CompressionColorImage", (ColorImageCompression)value); OnPropertyChanged("SelectedColorCompression"); }
         }
         public int SelectedGrayCompression
         {
-            get => 0;
-            set { }
+            get => FineTunedCompression("CompressionGrayImage", ShownEntry.Configuration.GrayCompression);
+            set { model_.SetProperty("CompressionGrayImage", (ColorImageCompression)value); OnPropertyChanged("SelectedGrayCompression"); }
         }
         public int SelectedMonoCompression
         {
-            get => 0;
-            set { }
+            get => FineTunedCompression("CompressionMonochromeImage", ShownEntry.Configuration.MonochromeCompression);
+            set { model_.SetProperty("CompressionMonochromeImage", (MonochromeImageCompression)value); OnPropertyChanged("SelectedMonoCompression"); }
         }
         public int SelectedJPEGCompression
         {
-            get => 0;
-            set { }
+            get => FineTunedCompression("CompressionJPEGQuality", ShownEntry.Configuration.JPEGCompression);
+            set { model_.SetProperty("CompressionJPEGQuality", (JPEGCompression)value); OnPropertyChanged("SelectedJPEGCompression"); }
         }
 
         #endregion

@@ -148,6 +148,38 @@ namespace BrewerUI.Tests
         }
 
         [Fact]
+        public void PdfCompressionShowsThePresetFineTunedValuesAndTheAutomaticEntry()
+        {
+            SettingsModel model = Profile("secured");
+            var pdf = new ProfilePDFCompressViewModel(model);
+            pdf.SliderValue = 3;
+            Assert.Equal(100, pdf.ColorDPI);
+            Assert.Equal(200, pdf.MonochromeDPI);
+            Assert.Equal((int)MonochromeImageCompression.JBIG2, pdf.SelectedMonoCompression);
+            Assert.False(pdf.SelectedCustomColorDPI);
+
+            pdf.SelectedManualCompression = true;
+            Assert.Equal(100, pdf.ColorDPI);
+            pdf.ColorDPI = 300;
+            pdf.SelectedColorCompression = 2;
+            Assert.Equal(300, pdf.ColorDPI);
+            Assert.Equal(2, pdf.SelectedColorCompression);
+            Assert.Equal("JPEG2000", (string)model.GetProperty("CompressionColorImage"));
+            Assert.True(pdf.SelectedCustomColorDPI);
+            pdf.SelectedCustomColorDPI = true;
+            pdf.SelectedCustomColorDPI = false;
+            Assert.Equal(150, pdf.ColorDPI);
+            Assert.Equal("150", (string)model.GetProperty("CompressionColorDPI"));
+
+            pdf.SelectedManualCompression = false;
+            Assert.Equal(100, pdf.ColorDPI);
+            pdf.AICompressionChecked = true;
+            Assert.Equal("Automatic", pdf.CompressionType);
+            Assert.Equal("../Resources/ic_quality_sample_85_percent.png", pdf.ImageSlider);
+            Assert.Equal(250, pdf.ColorDPI);
+        }
+
+        [Fact]
         public void ProxySettingsFallBackToTheSystemProxyAndKeepTheStoredPort()
         {
             var vm = new SettingsProxyViewModel(Profile("standard"));
