@@ -316,7 +316,6 @@ namespace BrewerUI
             get {
                 // The getter also raises notifications for the detail controls, so reading the
                 // slider refreshes the DPI and compression bindings as well.
-                var newvalue = (int)model_.GetProperty("CompressionProfile").asEnum<CompressionProfile>(); 
                 OnPropertyChanged( "ColorDPI" );
                 OnPropertyChanged( "GrayDPI" );
                 OnPropertyChanged( "MonochromeDPI" );
@@ -329,7 +328,7 @@ namespace BrewerUI
                 OnPropertyChanged( "SelectedJPEGCompression" );
                 // The result indexes SliderData. A profile value outside 0..4 would give an index
                 // outside the slider range (for example profile 5 gives -1).
-                return 4-newvalue;
+                return SliderPosition;
             }
             set
             {
@@ -355,12 +354,19 @@ namespace BrewerUI
             }
         }
         /// <summary>
-        /// The entry shown: the automatic entry 5 while AI compression is on, else the entry for
-        /// the stored profile value. It reads the model directly, so reading it raises nothing.
+        /// The slider position for the stored profile value; reading it raises nothing.
+        /// </summary>
+        private int SliderPosition
+        {
+            get => 4 - (int)model_.GetProperty("CompressionProfile").asEnum<CompressionProfile>();
+        }
+        /// <summary>
+        /// The entry shown: the automatic entry 5 while AI compression is on, else the slider
+        /// position's entry.
         /// </summary>
         private SliderHelper ShownEntry
         {
-            get => SliderData[AICompressionChecked ? 5 : 4 - (int)model_.GetProperty("CompressionProfile").asEnum<CompressionProfile>()];
+            get => SliderData[AICompressionChecked ? 5 : SliderPosition];
         }
         public string FileSize
         {
