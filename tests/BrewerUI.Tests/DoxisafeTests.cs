@@ -74,7 +74,7 @@ namespace BrewerUI.Tests
             var progress = new List<long[]>();
             DoxisafeResult result;
             using (var processor = new DoxisafeProcessor(address_))
-                result = processor.CreateShare(files, Deposit("Invoices", "INV-1"), false, (sent, total) => progress.Add(new[] { sent, total }));
+                result = processor.CreateShare(files, Deposit("Invoices", "INV-1"), true, (sent, total) => progress.Add(new[] { sent, total }));
 
             Assert.Equal("INV-1", result.DoxisafeRetrieveCode);
             Assert.Equal(result.DoxisafeManageCode, result.ManageUser);

@@ -37,8 +37,8 @@ namespace Alvavex.Doxisafe.Api
         private const string durationParamKey = "duration";
         private Func<string,string> getErrorMessage;
         /// <summary>
-        /// Id read from the last SyncFileInShare response body. It stays empty until a sync has
-        /// run.
+        /// Id read from the last successful SyncFileInShare response body. It stays empty until a
+        /// sync has succeeded.
         /// </summary>
         public string LastSyncID { get; set; } = "";
 
@@ -124,7 +124,7 @@ namespace Alvavex.Doxisafe.Api
             }
             result.FileIDs = FetchFileIDs(uploadResult.ShareId);
 
-            if (!generateMailTemplate)
+            if (generateMailTemplate)
             {
                 DoxisafeMessageInfo mailInfo = GetMailTemplate(uploadResult.ShareId);
                 result.MailBody = mailInfo.Body;
@@ -457,9 +457,9 @@ namespace Alvavex.Doxisafe.Api
             string ext = System.IO.Path.GetExtension(fileName).ToLower();
             // Extensions with no registry key, or no "Content Type" value, keep
             // application/unknown.
-            Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(ext);
-            if (regKey != null && regKey.GetValue("Content Type") != null)
-                mimeType = regKey.GetValue("Content Type").ToString();
+            using (Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(ext))
+                if (regKey != null && regKey.GetValue("Content Type") != null)
+                    mimeType = regKey.GetValue("Content Type").ToString();
             return mimeType;
         }
 
@@ -489,8 +489,10 @@ namespace Alvavex.Doxisafe.Api
                 // (-1, -1) tells the callback the post has finished. It is called before the
                 // status is checked, so progress must not be null.
                 progress(-1, -1);
-                // The body is parsed for an id whatever the status, so LastSyncID is set before
+                // Only a successful post's body is parsed for an id, so LastSyncID is set before
                 // the result is returned.
+                if (result.StatusCode != HttpStatusCode.OK)
+                    return false;
                 JSONObject parsed = JSON.Parse(result.Content.ReadAsStringAsync().Result).AsObject;
                 LastSyncID = (string)parsed["id"];
 
