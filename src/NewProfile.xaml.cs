@@ -127,14 +127,14 @@ namespace BrewerUI
             {
                // The dialog is not awaited, so the method returns at once and the window stays
                // open.
-               MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, (string)Localize.PublicVoidProxyElements.Peek("GlobalError"),
-                    (string)Localize.PublicVoidProxyElements.Peek("NewProfileSetName"));
+               MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, (string)Localize.LocalizedTexts.Peek("GlobalError"),
+                    (string)Localize.LocalizedTexts.Peek("NewProfileSetName"));
                 return;
             }
             if (titleExists(myData.Title))
             {
-                MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, (string)Localize.PublicVoidProxyElements.Peek("GlobalError"),
-                    (string)Localize.PublicVoidProxyElements.Peek("NewProfileUseDifferent"));
+                MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, (string)Localize.LocalizedTexts.Peek("GlobalError"),
+                    (string)Localize.LocalizedTexts.Peek("NewProfileUseDifferent"));
                 return;
             }
             Canceled = false;

@@ -13,10 +13,10 @@ namespace BrewerUI.Localize
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value is ProxyFrameworkElement)
-                return PublicVoidProxyElements.Peek(((ProxyFrameworkElement)value).Name);
+                return LocalizedTexts.Peek(((ProxyFrameworkElement)value).Name);
             if (value is FrameworkElement)
-                return PublicVoidProxyElements.Peek(((FrameworkElement)value).Name);
-            return PublicVoidProxyElements.Peek(value as string);
+                return LocalizedTexts.Peek(((FrameworkElement)value).Name);
+            return LocalizedTexts.Peek(value as string);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

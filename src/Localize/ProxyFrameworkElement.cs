@@ -26,7 +26,7 @@ namespace BrewerUI.Localize
             {
                 if (value && !isVisible_)
                 {
-                    Content = PublicVoidProxyElements.Peek(Name);
+                    Content = LocalizedTexts.Peek(Name);
                     UpdateView?.Invoke();
                 }
                 isVisible_ = value;
@@ -35,7 +35,7 @@ namespace BrewerUI.Localize
 
         public static void Builder(ref ProxyFrameworkElement proxy, string name, Action updateView, bool updateNow)
         {
-            proxy = new ProxyFrameworkElement { Name = name, UpdateView = updateView, Content = PublicVoidProxyElements.Peek(name) };
+            proxy = new ProxyFrameworkElement { Name = name, UpdateView = updateView, Content = LocalizedTexts.Peek(name) };
             if (updateNow)
                 updateView();
         }

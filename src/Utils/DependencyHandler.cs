@@ -49,12 +49,12 @@ namespace BrewerUI.Utils
             if (!withoutAsking)
             {
                 MessageDialogResult result = await DialogManager.ShowMessageAsync(window,
-                    Localize.PublicVoidProxyElements.Peek("GlobalInformation"),
-                    string.Format(Localize.PublicVoidProxyElements.Peek("DependencyPdfVersion"), version, best),
+                    Localize.LocalizedTexts.Peek("GlobalInformation"),
+                    string.Format(Localize.LocalizedTexts.Peek("DependencyPdfVersion"), version, best),
                     MessageDialogStyle.AffirmativeAndNegative, new MetroDialogSettings()
                     {
-                        AffirmativeButtonText = Localize.PublicVoidProxyElements.Peek("GlobalYes"),
-                        NegativeButtonText = Localize.PublicVoidProxyElements.Peek("GlobalNo"),
+                        AffirmativeButtonText = Localize.LocalizedTexts.Peek("GlobalYes"),
+                        NegativeButtonText = Localize.LocalizedTexts.Peek("GlobalNo"),
                     });
                 if (result != MessageDialogResult.Affirmative)
                 {

@@ -33,7 +33,7 @@ namespace BrewerUI.Tests
             later.IsVisible = true;
             Assert.Equal("Yes", later.Content);
             Assert.Equal(2, updates);
-            Assert.Equal("", PublicVoidProxyElements.Peek("NoSuchKey"));
+            Assert.Equal("", LocalizedTexts.Peek("NoSuchKey"));
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace BrewerUI.Tests
                 .SelectMany(file => Regex.Matches(File.ReadAllText(file), "<(Label|TextBlock|CheckBox|RadioButton|Button)\\s[^>]*?x:Name=\"(\\w+)\"[^>]*?/>").Cast<Match>())
                 .Where(element => !Regex.IsMatch(element.Value, "\\s(Content|Text)="))
                 .Select(element => element.Groups[2].Value)
-                .Where(name => PublicVoidProxyElements.Peek(name) == "")
+                .Where(name => LocalizedTexts.Peek(name) == "")
                 .ToList();
             Assert.Equal("", string.Join(", ", missing));
         }

@@ -3,7 +3,7 @@ namespace BrewerUI.Localize
     /// <summary>
     /// The English texts of Properties/Resources.resx, looked up by key.
     /// </summary>
-    public static class PublicVoidProxyElements
+    public static class LocalizedTexts
     {
         /// <summary>
         /// A key without a text gives "".
