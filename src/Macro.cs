@@ -14,7 +14,7 @@ namespace BrewerUI
         {
             get
             {
-                return IsSpecial ? (string)Localize.LocalizedTexts.Peek("MyMacroBlockAddTag") : InternalMacroText;
+                return IsSpecial ? Localize.LocalizedTexts.Peek("MyMacroBlockAddTag") : InternalMacroText;
             }
             set
             {

@@ -32,7 +32,7 @@ namespace BrewerUI
                 ClearValue(BackgroundProperty);
                 return;
             }
-            var hint = new TextBlock { Text = (string)Localize.LocalizedTexts.Peek(Name), Foreground = Brushes.Gray, Margin = new Thickness(3, 0, 0, 0) };
+            var hint = new TextBlock { Text = Localize.LocalizedTexts.Peek(Name), Foreground = Brushes.Gray, Margin = new Thickness(3, 0, 0, 0) };
             Background = new VisualBrush(hint) { Stretch = Stretch.None, AlignmentX = AlignmentX.Left, AlignmentY = AlignmentY.Center };
         }
     }

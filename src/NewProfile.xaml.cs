@@ -127,14 +127,14 @@ namespace BrewerUI
             {
                // The dialog is not awaited, so the method returns at once and the window stays
                // open.
-               MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, (string)Localize.LocalizedTexts.Peek("GlobalError"),
-                    (string)Localize.LocalizedTexts.Peek("NewProfileSetName"));
+               MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, Localize.LocalizedTexts.Peek("GlobalError"),
+                    Localize.LocalizedTexts.Peek("NewProfileSetName"));
                 return;
             }
             if (titleExists(myData.Title))
             {
-                MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, (string)Localize.LocalizedTexts.Peek("GlobalError"),
-                    (string)Localize.LocalizedTexts.Peek("NewProfileUseDifferent"));
+                MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, Localize.LocalizedTexts.Peek("GlobalError"),
+                    Localize.LocalizedTexts.Peek("NewProfileUseDifferent"));
                 return;
             }
             Canceled = false;

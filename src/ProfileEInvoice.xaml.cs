@@ -200,7 +200,7 @@ namespace BrewerUI
 			set { model_.SetProperty("FacturXPaymentTypeCode", (PaymentTypeCodes)value); }
 		}
 
-		public string PaymentMethod { get { return (string)Localize.LocalizedTexts.Peek("ProfileEInvoicePaymentTypeCode"); } }
+		public string PaymentMethod { get { return Localize.LocalizedTexts.Peek("ProfileEInvoicePaymentTypeCode"); } }
 		#endregion
 	}
 

@@ -70,7 +70,7 @@ namespace BrewerUI
 				OwnerPasswordGenerator.Visibility = Visibility.Hidden;
 				UserPasswordInformation.Visibility = Visibility.Hidden;
 				// With only one password shown, its label becomes the generic password text.
-				ProfileSecurityUserLabel.Text = (string)Localize.LocalizedTexts.Peek("GlobalPassword") + ":";
+				ProfileSecurityUserLabel.Text = Localize.LocalizedTexts.Peek("GlobalPassword") + ":";
 			}
 
 			if (Value == "owner")
@@ -79,7 +79,7 @@ namespace BrewerUI
 				UserPasswordPanel.Visibility = Visibility.Hidden;
 				UserPasswordGenerator.Visibility = Visibility.Hidden;
 				OwnerPasswordInformation.Visibility = Visibility.Hidden;
-				ProfileSecurityOwnerLabel.Text = (string)Localize.LocalizedTexts.Peek("GlobalPassword") + ":";
+				ProfileSecurityOwnerLabel.Text = Localize.LocalizedTexts.Peek("GlobalPassword") + ":";
 
 				//Hide Rigths Panel
 				RightsPanel.Visibility = Visibility.Hidden;
@@ -198,10 +198,10 @@ namespace BrewerUI
 					// to keep.
 					if (model_.GetProperty("UseSignature").asBool())
 					{
-						MessageDialogResult result = await DialogManager.ShowMessageAsync(Window.GetWindow(this) as MetroWindow, (string)Localize.LocalizedTexts.Peek("GlobalInformation"), (string)Localize.LocalizedTexts.Peek("ProfileSecurityDigitalSignatureDependency"), MessageDialogStyle.AffirmativeAndNegative, new MetroDialogSettings()
+						MessageDialogResult result = await DialogManager.ShowMessageAsync(Window.GetWindow(this) as MetroWindow, Localize.LocalizedTexts.Peek("GlobalInformation"), Localize.LocalizedTexts.Peek("ProfileSecurityDigitalSignatureDependency"), MessageDialogStyle.AffirmativeAndNegative, new MetroDialogSettings()
 						{
-							AffirmativeButtonText = (string)Localize.LocalizedTexts.Peek("GlobalYes"),
-							NegativeButtonText = (string)Localize.LocalizedTexts.Peek("GlobalNo"),
+							AffirmativeButtonText = Localize.LocalizedTexts.Peek("GlobalYes"),
+							NegativeButtonText = Localize.LocalizedTexts.Peek("GlobalNo"),
 						});
 						// FirstAuxiliary and any other result keep encryption on and leave
 						// UseSignature set.

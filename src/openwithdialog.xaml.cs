@@ -41,37 +41,37 @@ namespace BrewerUI {
         OpenWithDialogButtonOpenXml.Visibility = Visibility.Visible;
 
         OpenWithDialogButtonOpenImage.Source = new BitmapImage(new Uri("../Resources/InvoiceOpen.png", UriKind.Relative));
-        OpenWithDialogButtonTextOpen.Text = (string)LocalizedTexts.Peek("OpenWithDialogButtonTextOpenZugferd");
+        OpenWithDialogButtonTextOpen.Text = LocalizedTexts.Peek("OpenWithDialogButtonTextOpenZugferd");
 
         // The title repeats the first label's text after the application name, as in "App |
         // label".
-        Title = applicationName + " | " + (string)LocalizedTexts.Peek("OpenWithDialogLabel1HybridZugferd");
+        Title = applicationName + " | " + LocalizedTexts.Peek("OpenWithDialogLabel1HybridZugferd");
 
-        OpenWithDialogLabel1.Text = (string)LocalizedTexts.Peek("OpenWithDialogLabel1HybridZugferd");
-        OpenWithDialogLabel2.Text = (string)LocalizedTexts.Peek("OpenWithDialogLabel2HybridZugferd");
+        OpenWithDialogLabel1.Text = LocalizedTexts.Peek("OpenWithDialogLabel1HybridZugferd");
+        OpenWithDialogLabel2.Text = LocalizedTexts.Peek("OpenWithDialogLabel2HybridZugferd");
 
       } else if (isHybrid) {
         OpenWithDialogButtonExport.Visibility = Visibility.Visible;
         EditButton.Visibility = Visibility.Visible;
 
         OpenWithDialogButtonOpenImage.Source = new BitmapImage(new Uri("../Resources/PDFOpen.png", UriKind.Relative));
-        OpenWithDialogButtonTextOpen.Text = (string)LocalizedTexts.Peek("OpenWithDialogButtonTextOpen");
+        OpenWithDialogButtonTextOpen.Text = LocalizedTexts.Peek("OpenWithDialogButtonTextOpen");
 
-        Title = applicationName + " | " + (string)LocalizedTexts.Peek("OpenWithDialogLabel1");
+        Title = applicationName + " | " + LocalizedTexts.Peek("OpenWithDialogLabel1");
 
-        OpenWithDialogLabel1.Text = (string)LocalizedTexts.Peek("OpenWithDialogLabel1");
-        OpenWithDialogLabel2.Text = (string)LocalizedTexts.Peek("OpenWithDialogLabel2");
+        OpenWithDialogLabel1.Text = LocalizedTexts.Peek("OpenWithDialogLabel1");
+        OpenWithDialogLabel2.Text = LocalizedTexts.Peek("OpenWithDialogLabel2");
 
       } else if (isZugferd) {
         OpenWithDialogButtonOpenInDoXiView.Visibility = Visibility.Visible;
         OpenWithDialogButtonOpenXml.Visibility = Visibility.Visible;
         OpenWithDialogButtonOpenImage.Source = new BitmapImage(new Uri("../Resources/InvoiceOpen.png", UriKind.Relative));
-        OpenWithDialogButtonTextOpen.Text = (string)LocalizedTexts.Peek("OpenWithDialogButtonTextOpenZugferd");
+        OpenWithDialogButtonTextOpen.Text = LocalizedTexts.Peek("OpenWithDialogButtonTextOpenZugferd");
 
-        Title = applicationName + " | " + (string)LocalizedTexts.Peek("OpenWithDialogLabel1Zugferd");
+        Title = applicationName + " | " + LocalizedTexts.Peek("OpenWithDialogLabel1Zugferd");
 
-        OpenWithDialogLabel1.Text = (string)LocalizedTexts.Peek("OpenWithDialogLabel1Zugferd");
-        OpenWithDialogLabel2.Text = (string)LocalizedTexts.Peek("OpenWithDialogLabel2Zugferd");
+        OpenWithDialogLabel1.Text = LocalizedTexts.Peek("OpenWithDialogLabel1Zugferd");
+        OpenWithDialogLabel2.Text = LocalizedTexts.Peek("OpenWithDialogLabel2Zugferd");
 
       }
     }
