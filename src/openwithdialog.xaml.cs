@@ -84,13 +84,13 @@ namespace BrewerUI {
             // Packs the state into the high four bits and the checkbox flag into bit 0. Example: a
             // state value of 2 with the flag set gives (2 << 4) | 1 = 33. State values above 15
             // lose their high bits in the byte cast.
-            return (byte)((((byte)openWidthState_) << 4) | Convert.ToByte(isCheckedStore));
+            return (byte)((((byte)openWithState_) << 4) | Convert.ToByte(isCheckedStore));
         }
         /// <summary>
         /// Stays OpenPdf when the dialog is cancelled through ButtonCancel, so callers check
         /// DialogResult before reading the state.
         /// </summary>
-        private OpenWithState openWidthState_ = OpenWithState.OpenPdf;
+        private OpenWithState openWithState_ = OpenWithState.OpenPdf;
         bool isCheckedStore = false;
         private string applicationName_ = "";
 
@@ -98,7 +98,7 @@ namespace BrewerUI {
         //! callback for click on open pdf
         private void onButtonClickOpenPdf(object sender, RoutedEventArgs e) {
 
-            openWidthState_ = OpenWithState.OpenPdf;
+            openWithState_ = OpenWithState.OpenPdf;
 
             // Setting DialogResult requires the window to be shown with ShowDialog. With Show it
             // throws.
@@ -109,7 +109,7 @@ namespace BrewerUI {
         //! callback for click on edit hybrid
         private void onButtonClickEdit(object sender, RoutedEventArgs e) {
 
-            openWidthState_ = OpenWithState.OpenSourceAndEdit;
+            openWithState_ = OpenWithState.OpenSourceAndEdit;
 
             DialogResult = true;
             Close();
@@ -118,7 +118,7 @@ namespace BrewerUI {
         //! callback for click on open xml
         private void onButtonClickOpenXml(object sender, RoutedEventArgs e) {
 
-            openWidthState_ = OpenWithState.OpenXml;
+            openWithState_ = OpenWithState.OpenXml;
 
             DialogResult = true;
             Close();
@@ -126,7 +126,7 @@ namespace BrewerUI {
 
         //! callback for click on export source
         private void onButtonClickExportSource(object sender, RoutedEventArgs e) {
-            openWidthState_ = OpenWithState.ExportSource;
+            openWithState_ = OpenWithState.ExportSource;
 
             DialogResult = true;
             Close();
@@ -134,7 +134,7 @@ namespace BrewerUI {
 
         //! callback for click for open with doxiview
         private void onButtonClickOpenDoXiView(object sender, RoutedEventArgs e) {
-            openWidthState_ = OpenWithState.OpenDoXiView;
+            openWithState_ = OpenWithState.OpenDoXiView;
 
             DialogResult = true;
             Close();

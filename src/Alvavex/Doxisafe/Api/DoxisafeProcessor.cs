@@ -25,7 +25,7 @@ namespace Alvavex.Doxisafe.Api
         private readonly HttpClient Client;
         private const string sourceKey = "source";
         private const string codeParamKey = "code";
-        private const string titelParamKey = "title";
+        private const string titleParamKey = "title";
         /// <summary>
         /// Only a successful LoginToDoxisafe sets this. The manage-code constructor leaves it
         /// false.
@@ -278,7 +278,7 @@ namespace Alvavex.Doxisafe.Api
 
                 if (!string.IsNullOrEmpty(deposit.Title))
                 {
-                    formData.Add(new StringContent(deposit.Title), titelParamKey);
+                    formData.Add(new StringContent(deposit.Title), titleParamKey);
                 }
 
 
