@@ -91,7 +91,7 @@ namespace BrewerUI
             string raw = Path.GetFileNameWithoutExtension(filename_);
             int counter = 1;
             while(true) {
-                string newFile = Path.Combine(directory, raw + " (" + counter + ")"+ extension) + "";
+                string newFile = Path.Combine(directory, raw + " (" + counter + ")"+ extension);
                 if(!File.Exists(newFile)) {
                     return newFile;
                 }

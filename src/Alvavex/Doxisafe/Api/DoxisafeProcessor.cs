@@ -171,7 +171,6 @@ namespace Alvavex.Doxisafe.Api
         /// </summary>
         private string FetchServerFileName(string shareID, string fileID)
         {
-            List<KeyValuePair<string, string>> ids = new List<KeyValuePair<string, string>>();
             var result = Client.GetAsync("links/" + shareID).Result;
             if (result.StatusCode == HttpStatusCode.OK)
             {
@@ -333,7 +332,7 @@ namespace Alvavex.Doxisafe.Api
             StringContent content = new StringContent(criteria.toJson().ToString(), Encoding.UTF8,"application/json");
 
 
-             var result = Client.PostAsync(string.Format("api/shares"),content).Result;
+             var result = Client.PostAsync("api/shares",content).Result;
              if (result.StatusCode == HttpStatusCode.OK)
                 return ShareInfo.fromJson(result.Content.ReadAsStringAsync().Result);
             else
